@@ -413,9 +413,9 @@ namespace Syvetix.GenericIntegration
                         if (re.Name == "ReportingDate")
                         {
                             string ss = re.GetAttribute("Value");
-                            // If the Value attribute is missing or unparsable, TryParse sets dt to
-                            // DateTime.MinValue rather than leaving the current time.
-                            DateTime.TryParse(ss, out dt);
+                            // If the Value attribute is missing or unparsable, dt keeps the
+                            // current time.
+                            dt = DateTime.TryParse(ss, out DateTime parsed) ? parsed : dt;
                             break;
                         }
                         cnt++;
