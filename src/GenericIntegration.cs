@@ -188,7 +188,7 @@ namespace Syvetix.GenericIntegration
         {
             // The whole file is copied into memory and closed before returning, so the caller's
             // stream does not hold the file open.
-            FileStream fs = new FileStream(xmlpath, FileMode.Open);
+            FileStream fs = new FileStream(xmlpath, FileMode.Open, FileAccess.Read);
             Byte[] b = new Byte[fs.Length];
             fs.Read(b, 0, b.Length);
             fs.Close();
@@ -361,6 +361,7 @@ namespace Syvetix.GenericIntegration
                 // Failures are logged and swallowed, so the upload sees no files instead of an
                 // exception.
                 Logger.WriteToLog("Could not upload the XML file from generic integration.", ex);
+                files = null;
             }
         }
 
