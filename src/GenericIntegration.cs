@@ -192,8 +192,7 @@ namespace Syvetix.GenericIntegration
             Byte[] b = new Byte[fs.Length];
             fs.Read(b, 0, b.Length);
             fs.Close();
-            MemoryStream s = new MemoryStream(b);
-            return s;
+            return new MemoryStream(b);
         }
 
         public object GetWizardState()
@@ -227,8 +226,7 @@ namespace Syvetix.GenericIntegration
             get {
                 // Every listed package gets W2, T4 and T4A. "exact" is the only one without 1099,
                 // and "loki" is the only one with RL1.
-                string lowerid = id.ToLower();
-                switch (lowerid)
+                switch (id.ToLower())
                 {
                     case "exact":
                         return new string[] { "W2", "T4", "T4A" };
@@ -313,11 +311,9 @@ namespace Syvetix.GenericIntegration
         {
             get
             {
-                string buildup = "";
                 // Produces two CRLF-separated lines, for example
                 // "companyid:42\r\nxmlpath:C:\data\export.xml".
-                buildup = String.Format("companyid:{0}\r\nxmlpath:{1}", companyid, xmlpath);
-                return buildup;
+                return String.Format("companyid:{0}\r\nxmlpath:{1}", companyid, xmlpath);
             }
         }
 
